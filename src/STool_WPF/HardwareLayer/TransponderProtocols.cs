@@ -1,4 +1,3 @@
-using STool_WPF;
 
 namespace Quabera
 {

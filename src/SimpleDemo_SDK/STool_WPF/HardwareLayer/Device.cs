@@ -1,4 +1,3 @@
-using STool_WPF;
 using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;

@@ -180,7 +180,11 @@ namespace Quabera
         /// <summary>
         /// Find the fastest mode that can be used for communicating with the transponder
         /// </summary>
-        FindFastest
+        FindFastest,
+        /// <summary>
+        /// Full STX/ETX initialization of a reader known to answer STX/ETX, without debug output
+        /// </summary>
+        FullStxEtxNoDebug
     }
 
     /// <summary>
