@@ -38,6 +38,7 @@ namespace Quabera
         private const ushort MULTICAST_PORT = 2362;
 		private const string MULTICAST_IP = "224.0.5.128";
 		private const int MULTICAST_TTL = 2;//Time to live
+		private const string DISCOVERY_ADDRESS_SETTING = "QUABERA_DISCOVERY_ADDRESS";//environment variable: send the request to this address instead
 
 
         /// <summary>
@@ -100,7 +101,7 @@ namespace Quabera
 		/// </summary>
 		private Thread StartSearch()
 		{
-			IPEndPoint mcastEndpoint = new IPEndPoint(IPAddress.Parse(MULTICAST_IP), MULTICAST_PORT);
+			IPEndPoint mcastEndpoint = new IPEndPoint(IPAddress.Parse(Environment.GetEnvironmentVariable(DISCOVERY_ADDRESS_SETTING) ?? MULTICAST_IP), MULTICAST_PORT);
 
 			//unreliable transmission so we send it multiple times
 			_socket.SendTo(MULTICAST_DATA, 0, MULTICAST_DATA.Length, SocketFlags.None, mcastEndpoint);
