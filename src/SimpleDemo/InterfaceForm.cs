@@ -1,6 +1,3 @@
-using Bravivio.Utilities;
-using QuaberaTransceiverAPI2_Demo;
-using Quabera.SystemControl;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -1,0 +1,58 @@
+using System.Collections.Generic;
+using System.Globalization;
+using Quabera;
+
+namespace LibBtBase
+{
+	/// <summary>
+	/// A Bluetooth device found by a Bluetooth base station.
+	/// Search: 103A -> 103A + count (2 hex) + per device: MAC (12 hex) + name length (2 hex) + name.
+	/// Connect: 103B + MAC -> 103B; the base station then passes the requests on to the device.
+	/// </summary>
+	public class BtDevice
+	{
+		private readonly Reader _baseStation;
+
+		public string Mac { get; private set; }
+		public string Name { get; private set; }
+
+		private BtDevice(Reader baseStation, string mac, string name)
+		{
+			_baseStation = baseStation;
+			Mac = mac;
+			Name = name;
+		}
+
+		/// <summary>
+		/// Lets the base station search for Bluetooth devices
+		/// </summary>
+		public static List<BtDevice> GetBtDevices(Reader baseStation)
+		{
+			List<BtDevice> devices = new List<BtDevice>();
+			string data = baseStation.StxEtxRequest("103A").Substring(4);
+			int count = int.Parse(data.Substring(0, 2), NumberStyles.HexNumber);
+			int offset = 2;
+			for (int i = 0; i < count; i++)
+			{
+				string mac = data.Substring(offset, 12);
+				int length = int.Parse(data.Substring(offset + 12, 2), NumberStyles.HexNumber);
+				devices.Add(new BtDevice(baseStation, mac, data.Substring(offset + 14, length)));
+				offset += 14 + length;
+			}
+			return devices;
+		}
+
+		/// <summary>
+		/// Connects the base station to this device
+		/// </summary>
+		public void Connect()
+		{
+			_baseStation.StxEtxRequest("103B" + Mac);
+		}
+
+		public override string ToString()
+		{
+			return Name + " (" + Mac + ")";
+		}
+	}
+}
