@@ -114,7 +114,7 @@ namespace STool_WPF
             for (int i = 0; i < ch.Length; i++)
             {
                 int chAscii = Convert.ToInt32(ch[i]);
-                hex += String.Format("{0:X}", chAscii);
+                hex += String.Format("{0:X2}", chAscii);
             }
             return hex.PadLeft(parent.BlockSizeInBytes * 2, '0');
         }

@@ -429,8 +429,8 @@ namespace STool_WPF
             memoryBanks = new List<MemoryBank>()
             {
                 new MemoryBank(Quabera.Gen2Bank.Reserved, this),
-                new MemoryBank(Quabera.Gen2Bank.EPC, this),
-                new MemoryBank(Quabera.Gen2Bank.TID, this),
+                new MemoryBank(Quabera.Gen2Bank.Epc, this),
+                new MemoryBank(Quabera.Gen2Bank.Tid, this),
                 new MemoryBank(Quabera.Gen2Bank.User, this)
             };
             MemoryBankShownInDatagrid = getMemoryBank(Quabera.Gen2Bank.User);

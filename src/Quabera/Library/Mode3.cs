@@ -84,7 +84,7 @@ namespace Quabera {
             return UInt16.Parse(src.Substring(0, 4), System.Globalization.NumberStyles.HexNumber) >> 11;
         }
 
-        internal Boolean EASAlarm()
+        public Boolean EASAlarm()
 		{
 			return EASAlarm("6F86");
 		}
