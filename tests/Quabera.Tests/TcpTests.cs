@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
-using System.Threading;
 using Xunit;
 
 namespace Quabera.Tests
@@ -15,7 +14,7 @@ namespace Quabera.Tests
         [Fact]
         public void OpenOverTcpWithAddressAndHostString()
         {
-            using (FakeReader fake = new FakeReader(10001))
+            using (FakeReader fake = new FakeReader(10001, Trace.DeviceInfo))
             {
                 Reader reader = new Reader(IPAddress.Loopback);
                 Assert.Equal("SIL9300", reader.Name);
@@ -23,9 +22,9 @@ namespace Quabera.Tests
                 reader.Close();
                 Assert.False(reader.IsConnected);
             }
-            using (FakeReader fake = new FakeReader())
+            using (FakeReader fake = new FakeReader(Trace.DeviceInfo))
             {
-                Reader reader = new Reader("127.0.0.1:" + fake.Port);
+                Reader reader = new Reader(fake.Address);
                 Assert.Equal("1.05", reader.Version);
             }
         }
@@ -34,10 +33,10 @@ namespace Quabera.Tests
         public void RealTimeInventoryReportsTagsThenCount()
         {
             string epc = "3000E20000112233445566778899";
-            using (FakeReader fake = new FakeReader())
+            using (FakeReader fake = new FakeReader(Trace.DeviceInfo,
+                "8F3CS\t" + Trace.Frame("8F3C000002" + epc + epc.Replace("99", "AA")) + Trace.Frame("8F3C000000")))
             {
-                fake.Answer("8F3CS", Trace.Frame("8F3C000002" + epc + epc.Replace("99", "AA")) + Trace.Frame("8F3C000000"));
-                Reader reader = new Reader("127.0.0.1:" + fake.Port);
+                Reader reader = fake.Open();
                 List<string> tags = new List<string>();
                 int finished = -1;
                 reader.RealTimeInventoryTag += tag => tags.Add(tag.Uid.ToString());
@@ -52,18 +51,14 @@ namespace Quabera.Tests
         [Fact]
         public void SmartReadIniStyle()
         {
-            using (FakeReader fake = new FakeReader())
+            using (FakeReader fake = new FakeReader(Trace.DeviceInfo, "10031068\t100300", "10031093\t100301", "1092SMART/CFG1.INI\t1092",
+                "1093\t1093[ID]\n", "1093\t1093S_NAME=\"CFG1\"\n", "1093\t1093", "1094SMART/CFG1.INI\t1094", "1095*\t1095",
+                "1076\t1076CFG1", "1077\t1077CFG2", "1077\t1077CFG1"))
             {
-                fake.Answer("10031068", Trace.Frame("100300")).Answer("10031093", Trace.Frame("100301"))
-                    .Answer("1092SMART/CFG1.INI", Trace.Frame("1092"))
-                    .Answer("1093", Trace.Frame("1093[ID]\n"), Trace.Frame("1093S_NAME=\"CFG1\"\n"), Trace.Frame("1093"))
-                    .Answer("1094SMART/CFG1.INI", Trace.Frame("1094")).Answer("1095[ID]\n", Trace.Frame("1095"))
-                    .Answer("1095S_NAME=\"CFG1\"\n", Trace.Frame("1095"))
-                    .Answer("1076", Trace.Frame("1076CFG1")).Answer("1077", Trace.Frame("1077CFG2"), Trace.Frame("1077CFG1"));
-                Reader reader = new Reader("127.0.0.1:" + fake.Port);
-                string config = reader.SmartRead.GetConfiguration("CFG1");
-                Assert.Equal("[ID]\nS_NAME=\"CFG1\"\n", config);
+                Reader reader = fake.Open();
+                Assert.Equal("[ID]\nS_NAME=\"CFG1\"\n", reader.SmartRead.GetConfiguration("CFG1"));
                 Assert.True(reader.SmartRead.SetConfiguration(new List<string> { "[ID]", "S_NAME=\"CFG1\"" }));
+                Assert.Contains("1095S_NAME=\"CFG1\"\n", fake.Requests);
                 Assert.Equal(new[] { "CFG2", "CFG1" }, reader.SmartRead.GetConfigurations());
             }
         }
@@ -71,13 +66,11 @@ namespace Quabera.Tests
         [Fact]
         public void ErrorAnswers()
         {
-            using (FakeReader fake = new FakeReader())
+            string syn = "\u0016\u0002101905\u0003";
+            using (FakeReader fake = new FakeReader(Trace.DeviceInfo, "1019\t" + syn + (char)syn.Aggregate(0, (sum, c) => sum ^ c),
+                "1004\t" + Trace.Frame("100400040800").Remove(15) + "X", "1080\t10810001", "107D\t"))
             {
-                string syn = "\u0016\u00021019" + "05\u0003";
-                fake.Answer("1019", syn + (char)syn.Aggregate(0, (sum, c) => sum ^ c))
-                    .Answer("1004", Trace.Frame("100400040800").Remove(15) + "X")
-                    .Answer("1080", Trace.Frame("10810001"));
-                Reader reader = new Reader("127.0.0.1:" + fake.Port);
+                Reader reader = fake.Open();
                 Assert.Equal(StxEtxError.InvalidParameterValue, Assert.Throws<StxEtxException>(() => reader.SystemControl.ReadSerial()).Code);
                 Assert.Throws<StxEtxChecksumException>(() => reader.SystemControl.GetSupportedTagTypes());
                 StxEtxFunctionMismatchException mismatch = Assert.Throws<StxEtxFunctionMismatchException>(() => reader.Tagbuffer.GetItemCount());

@@ -12,6 +12,7 @@ using System.Windows.Forms;
 using FenveLix;
 using LibBtBase;
 using Quabera;
+using Quabera.Tests;
 using Xunit;
 
 /// <summary>
@@ -420,79 +421,5 @@ public class ReaderToolTests
 	static T Field<T>(object o, string name)
 	{
 		return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(o);
-	}
-
-	/// <summary>
-	/// Reader stand-in on 127.0.0.1: answers each STX/ETX request from lines "REQUEST&lt;TAB&gt;ANSWER" (a request ending in * matches
-	/// by prefix, unknown requests get error 03) and records the requests.
-	/// </summary>
-	public class FakeReader : IDisposable
-	{
-		readonly TcpListener _listener = new TcpListener(IPAddress.Loopback, 0);
-		readonly Dictionary<string, string> _answers;
-		readonly List<string> _requests = new List<string>();
-
-		public FakeReader(params string[] lines)
-		{
-			_answers = lines.Select(l => l.Split('\t')).ToDictionary(p => p[0], p => p[1]);
-			_listener.Start();
-			new Thread(Serve) { IsBackground = true }.Start();
-		}
-
-		public string Address { get { return "127.0.0.1:" + ((IPEndPoint)_listener.LocalEndpoint).Port; } }
-
-		public string[] Requests { get { lock (_requests) return _requests.ToArray(); } }
-
-		public Reader Open()
-		{
-			return new Reader(Address);
-		}
-
-		void Serve()
-		{
-			Encoding latin1 = Encoding.GetEncoding(28591);
-			try
-			{
-				while (true)
-					using (TcpClient client = _listener.AcceptTcpClient())
-					{
-						NetworkStream stream = client.GetStream();
-						StringBuilder frame = null;
-						int b;
-						while ((b = stream.ReadByte()) >= 0)
-						{
-							if (b == 2)
-								frame = new StringBuilder();
-							else if (frame != null && b != 3)
-								frame.Append((char)b);
-							else if (frame != null)
-							{
-								stream.ReadByte();	// checksum
-								byte[] reply = latin1.GetBytes(Answer(frame.ToString().ToUpper()));
-								stream.Write(reply, 0, reply.Length);
-								frame = null;
-							}
-						}
-					}
-			}
-			catch (Exception)
-			{
-				// listener stopped
-			}
-		}
-
-		string Answer(string cmd)
-		{
-			lock (_requests)
-				_requests.Add(cmd);
-			string answer = _answers.Where(a => a.Key == cmd || (a.Key.EndsWith("*") && cmd.StartsWith(a.Key.TrimEnd('*')))).Select(a => a.Value).FirstOrDefault();
-			string reply = answer != null ? "\u0006\u0002" + answer + "\u0003" : "\u0016\u0002" + cmd.Substring(0, 4) + "03\u0003";
-			return reply + (char)reply.Aggregate(0, (sum, c) => sum ^ c);
-		}
-
-		public void Dispose()
-		{
-			_listener.Stop();
-		}
 	}
 }
