@@ -12,15 +12,14 @@ namespace LibBtBase
 	public class BtDevice
 	{
 		private readonly Reader _baseStation;
-
-		public string Mac { get; private set; }
-		public string Name { get; private set; }
+		private readonly string _mac;
+		private readonly string _name;
 
 		private BtDevice(Reader baseStation, string mac, string name)
 		{
 			_baseStation = baseStation;
-			Mac = mac;
-			Name = name;
+			_mac = mac;
+			_name = name;
 		}
 
 		/// <summary>
@@ -47,12 +46,12 @@ namespace LibBtBase
 		/// </summary>
 		public void Connect()
 		{
-			_baseStation.StxEtxRequest("103B" + Mac);
+			_baseStation.StxEtxRequest("103B" + _mac);
 		}
 
 		public override string ToString()
 		{
-			return Name + " (" + Mac + ")";
+			return _name + " (" + _mac + ")";
 		}
 	}
 }

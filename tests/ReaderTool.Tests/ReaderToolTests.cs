@@ -202,7 +202,7 @@ public class ReaderToolTests
 			}));
 			Assert.Equal("HANDHELD-1 (0012F3A1B2C3)|HANDHELD-2 (0012F3D4E5F6)", listed);
 			Assert.Equal(DialogResult.OK, result);
-			Assert.Equal("HANDHELD-2", chosen.Name);
+			Assert.Equal("HANDHELD-2 (0012F3D4E5F6)", chosen.ToString());
 			Assert.Contains("103B0012F3D4E5F6", fake.Requests);
 		}
 	}
