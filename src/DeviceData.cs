@@ -443,7 +443,7 @@ namespace FenveLix
                     if ((supportedTagTypes & TagType.Iso15693) == TagType.Iso15693)
                     {
                         Inventory inventory = _reader.Iso15693.CreateAndGetInventory(false , true, InventoryGetMode.Uid);
-                        List<string> b = new List<string>();
+                        List<string> b = new List<string>(buf);
 
                         foreach (Tag tag in inventory)
                         {

@@ -9,6 +9,8 @@ Usage: python3 reader_standin.py ADDRESS PORT TRACEFILE [--reader-type N] [--nam
 Trace file: one entry per line, REQUEST<TAB>ANSWER[<TAB>DELAY_MS].
 A request listed several times is answered in turn; the last answer repeats.
 An ANSWER starting with "SYN:" (e.g. "SYN:05") is answered as an error (SYN).
+A request ending in a line break (SmartRead's "1095" + line + "\n") is looked up
+without it.
 """
 
 import argparse
@@ -112,7 +114,7 @@ class ReaderHandler(socketserver.BaseRequestHandler):
         log("TCP %s closed" % client)
 
     def answer(self, client, frame, chk):
-        cmd = frame[1:-1].upper()
+        cmd = frame[1:-1].upper().rstrip("\n")
         note = "" if checksum(frame) == chk else "  (bad checksum)"
         found = self.server.trace.next_answer(cmd)
         answer, delay = found if found else (None, 0)

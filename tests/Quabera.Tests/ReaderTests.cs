@@ -66,13 +66,14 @@ namespace Quabera.Tests
         public void TagMemory()
         {
             string epc = "E20000112233445566778899";
-            Reader reader = Trace.Open("4F38M3000001" + epc + "\t4F380y11110y2222", "5F38M3000100ABCD" + epc + "\t5F380",
+            Reader reader = Trace.Open("4F38M3000001" + epc + "\t4F380y11110y2222", "5F38M3000100ABCD" + epc + "\t5F380", "5F38M3000200ABCD" + epc + "\t5F38A",
                 "4F88M1000200" + epc + "\t4F880y3000", "5F88M1000200ABCD" + epc + "\t5F880", "4C240001N" + Uid + "\t4C240y112233440y55667788",
                 "5C240001" + Uid + "1122334455667788\t5C240", "4C16" + Uid + "\t4C160y0F" + Uid + "00011B0301",
                 "6A26" + Uid + "\t6A26", "4A1001\t4A100y1122334455667788");
             Gen2Tag gen2 = new Gen2Tag(new Uid(epc), reader);
             Assert.Equal(new ushort[] { 0x1111, 0x2222 }, gen2.ReadBlocks(Gen2Bank.User, 0, 2));
             Assert.Equal(ReturnStatus.OK, gen2.WriteBlock(Gen2Bank.User, 1, 0xABCD));
+            Assert.Equal(ReturnStatus.GenError, gen2.WriteBlock(Gen2Bank.User, 2, 0xABCD));
             Mode3Tag mode3 = new Mode3Tag(new Uid(epc), reader);
             Assert.Equal(0x3000, mode3.ReadBlock(Gen2Bank.Epc, 2));
             Assert.Equal(ReturnStatus.OK, mode3.WriteBlock(Gen2Bank.Epc, 2, 0xABCD));

@@ -100,7 +100,7 @@ namespace Quabera
             foreach (UInt32 item in data) {
                 cmd.Append(item.ToString("X8"));
             }
-            return (ReturnStatus)(Byte)(Int32.Parse(_reader.StxEtxRequest(cmd.ToString()).Substring(4, 1)));
+            return (ReturnStatus)(Byte)(Int32.Parse(_reader.StxEtxRequest(cmd.ToString()).Substring(4, 1), System.Globalization.NumberStyles.HexNumber));
         }
 
         /// <summary>
@@ -121,7 +121,7 @@ namespace Quabera
             }
 
             return (ReturnStatus)(Byte)(Int32.Parse(
-                _reader.StxEtxRequest(resultHex.ToString()).Substring(4, 1)));
+                _reader.StxEtxRequest(resultHex.ToString()).Substring(4, 1), System.Globalization.NumberStyles.HexNumber));
         }
 
 
