@@ -74,14 +74,12 @@ namespace Quabera
 		/// </summary>
 		void Connect()
 		{
-			ConnectionType type = ConnectionType.Unknown;
-			Reader reader = UiUtil.DisplayConnector(ref type, ref _settings);
-			if (reader == null)
-				return;
 			if (_reader != null)
-				_reader.Close();
-			_reader = reader;
-			Program.SaveSettings(_settings);
+				_reader.Close(); // frees the port for the dialog
+			ConnectionType type = ConnectionType.Unknown;
+			_reader = UiUtil.DisplayConnector(ref type, ref _settings);
+			if (_reader != null)
+				Program.SaveSettings(_settings);
 			ReaderChanged();
 		}
 
@@ -89,6 +87,7 @@ namespace Quabera
 		{
 			Device device = _reader.Device;
 			InterfaceForm.ShowDialogAndUpdateReader(ref _settings, ref _reader, ref device);
+			Program.SaveSettings(_settings);
 			ReaderChanged();
 		}
 

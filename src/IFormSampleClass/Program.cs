@@ -12,6 +12,7 @@ namespace Quabera
 		static void Main()
 		{
 			Application.EnableVisualStyles();
+			Application.ThreadException += (s, e) => STTMessageBox.Show(e.Exception.Message, e.Exception.ToString(), Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error);
 			Application.Run(new MainForm());
 		}
 
