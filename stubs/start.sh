@@ -7,7 +7,7 @@
 # Usage: stubs/start.sh [--trace FILE] [--port N] -- COMMAND ARGS...
 #   --trace FILE  trace for the stand-in (default: demo.trace beside this script)
 #   --port N      TCP port of the stand-in (default: 10001)
-# COMMAND sees QUABERA_READER=10.77.0.2 and QUABERA_DISCOVERY_ADDRESS=10.77.0.2;
+# COMMAND sees QUABERA_DISCOVERY_ADDRESS=10.77.0.2;
 # if DISPLAY is unset, an Xvfb is started and DISPLAY points to it.
 set -eu
 
@@ -107,7 +107,6 @@ if [ -z "${DISPLAY:-}" ]; then
 fi
 
 # --- the program ---
-export QUABERA_READER=$READER_IP
 export QUABERA_DISCOVERY_ADDRESS=$READER_IP
 # Run in the background and wait, so that INT/TERM reach the trap at once.
 ip netns exec "$PROG_NS" "$@" <&0 &

@@ -115,7 +115,7 @@ namespace STool_WPF
             TagType supported;
             try
             {
-                muxStep = newReader.Supports.Multiplexer ? newReader.PeripheryControl.GetAntennaMuxStatus() : new MuxStep();
+                muxStep = newReader.Supports.Multiplexer ? newReader.PeripheryControl.GetAntennaMuxStatus() : new MuxStep() { SecondaryCnt = 1 }; // the one antenna
                 portConfiguration = newReader.PeripheryControl.GetPortConfiguration();
                 supported = newReader.SystemControl.GetSupportedTagTypes();
                 ShowRSSI = (supported & TagType.Gen2) == TagType.Gen2;
@@ -285,7 +285,9 @@ namespace STool_WPF
                 return;
             }
             var area = task == TaskType.run_tag_analysis ? new BlockArea(bank.Value) : new BlockArea(bank.Value, ParseBlock(textStartBlock.Text), ParseBlock(textEndBlock.Text));
-            if (task != TaskType.run_tag_analysis && !area.IsValid)
+            var blocks = record.MemoryBankShownInDetailView.Blocks;
+            if (task != TaskType.run_tag_analysis && !area.IsValid
+                || task == TaskType.write_data && Enumerable.Range(area.StartBlock, area.EndBlock - area.StartBlock + 1).Any(i => i >= blocks.Count || blocks[i] == null)) // write only blocks read
             {
                 ShowMessage(MessageTypes.msg_select_block_range);
                 return;

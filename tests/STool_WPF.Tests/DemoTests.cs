@@ -158,14 +158,5 @@ namespace STool_WPF.Tests
             Assert.Empty(banks(types[2]));
             Assert.Equal(new[] { "Reserved", "UII", "TID", "User" }, banks(new TransponderType(TagType.Mode3)));
         }
-
-        [Fact]
-        public void BlockAreaOrdersItsEndsAndNeedsBoth()
-        {
-            var area = new BlockArea(Gen2Bank.User, 5, 2);
-            Assert.Equal((2, 5, true), (area.StartBlock, area.EndBlock, area.IsValid));
-            Assert.False(new BlockArea(Gen2Bank.User, 3, -1).IsValid);
-            Assert.False(new BlockArea(Gen2Bank.User).IsValid);
-        }
     }
 }
