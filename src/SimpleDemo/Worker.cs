@@ -142,7 +142,7 @@ namespace STool_WPF
                                                     worker.ReportProgress(0, state.TakeSnapshot());
                                                     MainWindow.mutex.ReleaseMutex();
                                                     Thread.Sleep(state.TagList.Count * 4 < 10 ? 10 : state.TagList.Count * 4); // to refresh GUI correctly
-                                                    MainWindow.mutex.WaitOne(1000);
+                                                    MainWindow.mutex.WaitOne();
                                                 }
 
                                                 if (mw.stopWorker)
@@ -208,6 +208,7 @@ namespace STool_WPF
                         {
                             Console.WriteLine("Worker.process() Exception");
                             Console.WriteLine(ex);
+                            try { MainWindow.mutex.ReleaseMutex(); } catch (ApplicationException) { } // not held if the exception came between two cycles
                         }
                     } break;
                 #endregion
@@ -694,7 +695,7 @@ namespace STool_WPF
                             ReturnStatus writeReturn = ReturnStatus.OK;
                             for (int i = 0; i < blocksToBeWritten.Length && writeReturn == ReturnStatus.OK; i++)
                             {
-                                writeReturn = reader.Mode3.WriteBlock(Gen2Bank.User, Convert.ToUInt16(startBlock + i), blocksToBeWritten[i], dRec.ID);
+                                writeReturn = reader.Mode3.WriteBlock(bankType, Convert.ToUInt16(startBlock + i), blocksToBeWritten[i], dRec.ID);
                             }
 
                             bank.BlocksUpdated = writeReturn == ReturnStatus.OK;
@@ -708,7 +709,7 @@ namespace STool_WPF
             catch (Exception ex)
             {
                 Console.WriteLine("Worker-Info: {0}", ex);
-                Console.WriteLine("Worker-Info: Can't write blocks with antenna {0}", ant.id);
+                Console.WriteLine("Worker-Info: Can't write blocks with antenna {0}", ant?.id);
             }            
         }        
 
