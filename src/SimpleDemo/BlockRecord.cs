@@ -95,7 +95,7 @@ namespace STool_WPF
         {
             string ascii = "";
             string ch = "";
-            for (int i = 0; i < hex.Length; i += 2)
+            for (int i = 0; i + 2 <= hex.Length; i += 2) // a last half byte is no character
             {
                 if (i + 2 <= hex.Length)
                     ch = hex.Substring(i, 2);

@@ -25,7 +25,7 @@ namespace STool_WPF
                 {
                     id = value;
                     NotifyPropertyChanged(nameof(ID));
-                    NotifyPropertyChanged("idStr");
+                    NotifyPropertyChanged(nameof(IdStr));
                 }
             }
         }
@@ -441,6 +441,11 @@ namespace STool_WPF
         public DataRecord(string ID, TransponderType type, int NoScans, int scannedByAntID = -1, int rssi = -1, List<BlockRecord> blocks = null, string ascii = null)
             : this(new Quabera.Uid(ID), type, NoScans, scannedByAntID, rssi)
         {
+            if (blocks != null) // the ASCII value is the blocks' text, taken from them
+            {
+                replaceBlocksInBank(Quabera.Gen2Bank.User, new ObservableCollection<BlockRecord>(blocks));
+                getMemoryBank(Quabera.Gen2Bank.User).UpdateAsciiStr();
+            }
         }
     }
 }

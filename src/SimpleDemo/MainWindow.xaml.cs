@@ -77,7 +77,7 @@ namespace STool_WPF
             if (User.Default.lastDevice == null)
                 return;
 
-            Reader lastReader;
+            Reader lastReader = null;
             try
             {
                 lastReader = new Reader(User.Default.lastDevice, InitStrategy.DetectCurrent);
@@ -85,6 +85,7 @@ namespace STool_WPF
             }
             catch (Exception)
             {
+                lastReader?.Close();
                 ShowMessage(MessageTypes.error_reader_not_found);
                 return;
             }

@@ -61,6 +61,7 @@ namespace STool_WPF
             {
                 Blocks.Add(r != null ? new BlockRecord(r) : null);
             }
+            Ascii = other.Ascii;
         }
 
         public ushort[] GetBlocksAsUshort(int startBlock, int endBlock)

@@ -62,6 +62,7 @@ namespace STool_WPF
             SelectedPowerStepIx = 0;
             bgWorker = new BackgroundWorker();
             bgWorker.DoWork += BgWorker_DoWork;
+            bgWorker.RunWorkerCompleted += (s, e) => { if (e.Error != null) System.Windows.MessageBox.Show(e.Error.Message, "Antenna Tuning"); };
             bgWorker.WorkerSupportsCancellation = true;
             bgWorker.RunWorkerAsync();
         }
