@@ -11,7 +11,7 @@ namespace FenveLix
     {
         readonly Reader _reader;
 
-        public List<string[]> info;
+        public List<string[]> info = new List<string[]>();
 
         public ReaderInfo(Reader reader)
         {
@@ -199,22 +199,26 @@ namespace FenveLix
                     catch (System.IO.IOException e)
                     {
                         STTMessageBox.Show("Error opening connection", "Details:\r\n" + e.Message, Application.ProductName, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
-                        return reader;
+                        if (reader != null) reader.Close();
+                        return null;
                     }
                     catch (Exception e)
                     {
                         STTMessageBox.Show("Error connecting device", "Details:\r\n" + e.Message, Application.ProductName, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
-                        return reader;
+                        if (reader != null) reader.Close();
+                        return null;
                     }
                     finally
                     {
                         tmessagebox.Abort();
+                        discoveryForm.Dispose();
                     }
 
                 }
             }
             while (r != System.Windows.Forms.DialogResult.Cancel);
 
+            discoveryForm.Dispose();
             return null;
 
         }
@@ -569,6 +573,8 @@ namespace FenveLix
             pan.Height = btn1.Height + 2;
             pan.Controls.Add(btn1);
             string[] cfgs = GetConfigurations();
+            if (cfgs == null || cfgs.Length == 0)
+                return "";
             System.Windows.Forms.ListBox listBox1 = new System.Windows.Forms.ListBox();
             foreach (string s in cfgs)
             {

@@ -27,7 +27,7 @@ namespace FenveLix
                         {
                             if (row.Cells[0].Value != null)
                             {
-                                sb.AppendLine(row.Cells[1].Value.ToString());
+                                sb.AppendLine(row.Cells[1].Value?.ToString());
                             }
                         }
 
@@ -264,7 +264,7 @@ namespace FenveLix
             char[] r = new char[input.Length / 2];
             for (int i = 0; i < r.Length; i++)
             {
-                r[i] = System.Convert.ToChar(input.Substring(2 * i, 2));
+                r[i] = (char)System.Convert.ToByte(input.Substring(2 * i, 2), 16);
             }
             return r;
         }

@@ -52,7 +52,10 @@ namespace Quabera
                     this.Image  = Led.Blue(true);                                        
 				}
 				else
+				{
 					Text = NotConnectedText;
+					this.Image = Led.Blue(false);
+				}
 			}
 		}
 

@@ -146,6 +146,7 @@ namespace Quabera
 				catch (System.IO.IOException ex)
 				{
                     m.Close();
+                    if (comm != null) comm.Close();
 					if (System.Windows.Forms.MessageBox.Show("Error opening connection\r\n Details:\r\n" + ex.Message, "Error !", MessageBoxButtons.RetryCancel, MessageBoxIcon.Error) == DialogResult.Cancel)
 						return (null);
 				}
@@ -172,7 +173,7 @@ namespace Quabera
 
 						DialogResult eres = System.Windows.Forms.MessageBox.Show("Device not ready! \r\n\r\nMaybe SMARTREAD is active and cann't be stopped.\r\n\r\nSwitch the power of your device off and on, then press ignore to start simple terminal to change SMARTREAD configuration\r\nor press Abort to exit the application\r\n", "Error connecting device !", MessageBoxButtons.AbortRetryIgnore, MessageBoxIcon.Error);
 						if (eres == DialogResult.Ignore) wantinit = false;
-						if (eres == DialogResult.Abort) Application.Exit();
+						if (eres == DialogResult.Abort) { Application.Exit(); return (null); }
 					}
 
                     newdialog = false;                    
@@ -181,7 +182,9 @@ namespace Quabera
 				catch (Exception ex)
 				{
                     m.Close();
-					System.Windows.Forms.MessageBox.Show("Something wrong with the port or interface.\r\n\r\nPlease reconnect USB cable or switch the power of your device off and on\r\n\r\nDetails:\r\n" + ex.Message, "Error opening connection !", MessageBoxButtons.RetryCancel, MessageBoxIcon.Error);
+                    if (comm != null) comm.Close();
+					if (System.Windows.Forms.MessageBox.Show("Something wrong with the port or interface.\r\n\r\nPlease reconnect USB cable or switch the power of your device off and on\r\n\r\nDetails:\r\n" + ex.Message, "Error opening connection !", MessageBoxButtons.RetryCancel, MessageBoxIcon.Error) == DialogResult.Cancel)
+						return (null);
                     _gs.initStrategy = InitStrategy.DetectCurrent;
 				}
 			}
@@ -196,6 +199,7 @@ namespace Quabera
 			Registry.SetValue(PATH + appName, "DiscoverBluetoothDefaultIn", gs.discover.BluetoothDefaultIn);
 			Registry.SetValue(PATH + appName, "DiscoverBluetoothIn", gs.discover.BluetoothIn);
 			Registry.SetValue(PATH + appName, "DiscoverBluetoothOut", gs.discover.BluetoothOut);
+			Registry.SetValue(PATH + appName, "DiscoverNetwork", gs.discover.Network);
 			Registry.SetValue(PATH + appName, "InitStrategy", gs.initStrategy);
 			Registry.SetValue(PATH + appName, "Timeout", gs.Timeout);
 			Registry.SetValue(PATH + appName, "Baudrate", gs.Baudrate);
@@ -227,6 +231,10 @@ namespace Quabera
 			key = Registry.GetValue(PATH + appName, "DiscoverBluetoothOut", "true");
 			if (key != null)
 				gs.discover.BluetoothOut = Convert.ToBoolean(key);
+
+			key = Registry.GetValue(PATH + appName, "DiscoverNetwork", "true");
+			if (key != null)
+				gs.discover.Network = Convert.ToBoolean(key);
 			
 			key = Registry.GetValue(PATH + appName, "ComPortIn", "");
 			if (key != null)
@@ -238,6 +246,7 @@ namespace Quabera
 				switch (key.ToString())
 				{
 					case "AssumeSelected": gs.initStrategy = InitStrategy.AssumeSelected; break;
+					case "Default": gs.initStrategy = InitStrategy.Default; break;
 					case "DetectCurrent": gs.initStrategy = InitStrategy.DetectCurrent; break;
 					case "FindFastest": gs.initStrategy = InitStrategy.FindFastest; break;
 					default: gs.initStrategy = InitStrategy.DetectCurrent; break;

@@ -57,6 +57,10 @@ namespace LibBtBase {
 
         private void ConnectFinshed(object sender, RunWorkerCompletedEventArgs e) {
             SetBusy(false);
+            if (e.Error != null) {
+                MessageBox.Show(e.Error.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return;
+            }
             DialogResult = DialogResult.OK;
             Close();
         }
@@ -75,6 +79,11 @@ namespace LibBtBase {
         }
 
         private void SearchFinshed(object sender, RunWorkerCompletedEventArgs e) {
+            if (e.Error != null) {
+                SetBusy(false);
+                MessageBox.Show(e.Error.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return;
+            }
             foreach (BtDevice device in _btdevices) {
                 DeviceList.Items.Add(device);
             }

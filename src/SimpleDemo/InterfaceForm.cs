@@ -1063,7 +1063,7 @@ namespace Quabera
 
         private bool HaveValidSettings()
         {
-            if (IsSupportedInterface(HardwareInterface.Ethernet))
+            if (IsSupportedInterface(HardwareInterface.Ethernet) || WirelessOpModeComboBox.SelectedItem == WirelessOpMode.WlanStation)
             {
                 if (!IsValidIp(IPTextBox.Text) || !IsValidIp(NetmaskTextBox.Text) || !IsValidIp(GatewayTextBox.Text) || !CheckPortTextBox())
                 {
@@ -1159,6 +1159,12 @@ namespace Quabera
         private void workerFinished(object sender, RunWorkerCompletedEventArgs e)
         {
             SetBusy(false);
+            if (e.Error != null)
+            {
+                _msgBox.Close();
+                System.Windows.Forms.MessageBox.Show("Failed to save the settings!\r\nDetails: " + e.Error.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return;
+            }
             DialogResult = DialogResult.OK;
             _msgBox.Close();
             Close();
@@ -1226,7 +1232,10 @@ namespace Quabera
             if (_wantReconnect)
             {
                 _msgBox = new MessageBoxAsync("Reconnecting, please wait ...", "", MessageBoxIcon.Information, true);
-                ReconnectToReader();
+                if (_restartedDevice == null)
+                    Invoke((Action)ReconnectToReader);  // shows the connect dialog: on the UI thread
+                else
+                    ReconnectToReader();
                 _msgBox.Close();
             }
         }
@@ -1302,6 +1311,7 @@ namespace Quabera
             form.StartPosition = FormStartPosition.CenterParent;
             form.ShowDialog();
             reader = form._reader;
+            form.Dispose();
             return form.DialogResult;
         }
 
@@ -1312,6 +1322,7 @@ namespace Quabera
             reader = form._reader;
             restartedDevice = form._restartedDevice;
             selectedDevice = form._selectedDevice;
+            form.Dispose();
             return form.DialogResult;
         }
 
@@ -1332,8 +1343,9 @@ namespace Quabera
             else
             {
                 WlanStationPanel.Visible = false;
-                EthernetGroupBox.Visible = false;
-                NetworkGroupBox.Visible = false;
+                EthernetGroupBox.Visible = IsSupportedInterface(HardwareInterface.Ethernet);
+                NetworkGroupBox.Visible = IsSupportedInterface(HardwareInterface.Ethernet) || IsRndisSupported;
+                AdjustNetworkGroupBoxHeight();
             }
         }
 
@@ -1348,6 +1360,7 @@ namespace Quabera
                 _settings.wlanSsid = null;
                 FillUiWithNetworkSettings(selectWlanDialog.NetworkInterfaceConfig);
             }
+            selectWlanDialog.Dispose();
         }
 
         #region Windows Form Designer generated code

@@ -184,6 +184,7 @@ namespace Quabera
 				catch (Exception ex)
 				{
 					m.Close();
+					_reader.ReadTimeout = tmpTimeout;
 					throw ex;
 				}
 			} while (tryConnection);

@@ -130,6 +130,12 @@ public class ReaderToolTests
 	}
 
 	[Fact]
+	public void HexToCharDecodesEachHexPair()
+	{
+		Assert.Equal("SIL", new string(ImExport.HexToChar("53494C")));
+	}
+
+	[Fact]
 	public void F_InterfaceSettingsShowValidateWriteFreezeAndReset()
 	{
 		using (FakeReader fake = new FakeReader(InterfaceLines.Concat(new[] { "10A4\t10A40C0A80064FFFFFF00C0A80001",
@@ -178,6 +184,79 @@ public class ReaderToolTests
 	}
 
 	[Fact]
+	public void WifiOffKeepsTheEthernetSettingsShown()
+	{
+		using (FakeReader fake = new FakeReader(InterfaceLines.Select(l => l.StartsWith("10A003") ? "10A003\t10A000" : l).ToArray()))
+		{
+			Reader reader = fake.Open();
+			GlobalSettings gs = new GlobalSettings();
+			bool shown = false;
+			Ui(() =>
+			{
+				Quabera.Device device = reader.Device;
+				InterfaceForm.ShowDialogAndUpdateReader(ref gs, ref reader, ref device);
+			}, Step<InterfaceForm>(f =>
+			{
+				shown = Field<GroupBox>(f, "NetworkGroupBox").Visible && Field<GroupBox>(f, "EthernetGroupBox").Visible;
+				return Click(f, "IForm_CancelButton");
+			}));
+			Assert.True(shown);
+		}
+	}
+
+	[Fact]
+	public void InvalidOrUnsavedWifiSettingsKeepTheDialogOpen()
+	{
+		// no Ethernet; WiFi station with a static address; the reader refuses the writes
+		using (FakeReader fake = new FakeReader(InterfaceLines.Select(l => l.StartsWith("102906") ? "102906\t1029001B" : l).ToArray()))
+		{
+			Reader reader = fake.Open();
+			GlobalSettings gs = new GlobalSettings();
+			DialogResult result = DialogResult.None;
+			Ui(() =>
+			{
+				Quabera.Device device = reader.Device;
+				result = InterfaceForm.ShowDialogAndUpdateReader(ref gs, ref reader, ref device, true, false);
+			}, Step<InterfaceForm>(f =>
+			{
+				Field<TextBox>(f, "IPTextBox").Text = "";
+				return Click(f, "OkButton");
+			}), Box("OK"), Step<InterfaceForm>(f =>
+			{
+				Field<TextBox>(f, "IPTextBox").Text = "192.168.0.200";
+				return Click(f, "OkButton");
+			}), Box("OK"), Step<InterfaceForm>(f => Click(f, "IForm_CancelButton")));
+			Assert.Equal(DialogResult.Cancel, result);
+			Assert.Equal(new[] { "102B012580" }, fake.Requests.Where(r => r.StartsWith("102B")));
+		}
+	}
+
+	[Fact]
+	public void ReconnectAfterResetShowsTheConnectDialogOnTheUiThread()
+	{
+		using (FakeReader fake = new FakeReader(InterfaceLines.Concat(new[] { "102B*\t102B", "10A1*\t10A1", "1005\t1005", "1007\t1007" }).ToArray()))
+		{
+			Reader reader = fake.Open();
+			reader.Device.Type = ConnectionType.Unknown;	// nothing to search after the reset
+			GlobalSettings gs = new GlobalSettings() { discover = new Quabera.Discover() { Usb = false, BluetoothOut = false, Network = false } };
+			bool onUiThread = false;
+			DialogResult result = DialogResult.None;
+			Ui(() =>
+			{
+				Quabera.Device device = reader.Device;
+				result = InterfaceForm.ShowDialogAndUpdateReader(ref gs, ref reader, ref device);
+			}, Step<InterfaceForm>(f => Click(f, "OkButton")), Step<DiscoveryForm>(f =>
+			{
+				onUiThread = !f.InvokeRequired;
+				return Connect(fake, "OK")(f);
+			}));
+			Assert.True(onUiThread);
+			Assert.Equal(DialogResult.OK, result);
+			Assert.True(reader.IsConnected);
+		}
+	}
+
+	[Fact]
 	public void G_BluetoothBaseStationListsDevicesAndConnectsOne()
 	{
 		using (FakeReader fake = new FakeReader(Init, "103A\t103A020012F3A1B2C30AHANDHELD-10012F3D4E5F60AHANDHELD-2", "103B0012F3D4E5F6\t103B"))
@@ -206,6 +285,44 @@ public class ReaderToolTests
 			Assert.Equal(DialogResult.OK, result);
 			Assert.Equal("HANDHELD-2 (0012F3D4E5F6)", chosen.ToString());
 			Assert.Contains("103B0012F3D4E5F6", fake.Requests);
+		}
+	}
+
+	[Fact]
+	public void FailedBluetoothSearchShowsTheErrorAndAnEmptyList()
+	{
+		using (FakeReader fake = new FakeReader(Init))
+		{
+			Reader reader = fake.Open();
+			int listed = -1;
+			Ui(() =>
+			{
+				using (BtSelectForm form = new BtSelectForm() { BaseStation = reader })
+					form.ShowDialog();
+			}, Box("OK"), Step<BtSelectForm>(f =>
+			{
+				listed = Field<ListBox>(f, "DeviceList").Items.Count;
+				return Click(f, "CancelButton");
+			}));
+			Assert.Equal(0, listed);
+		}
+	}
+
+	[Fact]
+	public void FailedBluetoothConnectShowsTheErrorAndStaysOpen()
+	{
+		using (FakeReader fake = new FakeReader(Init, "103A\t103A020012F3A1B2C30AHANDHELD-10012F3D4E5F60AHANDHELD-2"))
+		{
+			Reader reader = fake.Open();
+			DialogResult result = DialogResult.None;
+			Ui(() =>
+			{
+				using (BtSelectForm form = new BtSelectForm() { BaseStation = reader })
+					result = form.ShowDialog();
+			}, Step<BtSelectForm>(f => Field<ListBox>(f, "DeviceList").Items.Count > 0 && Click(f, "ConnectButton")), Box("OK"),
+				Step<BtSelectForm>(f => Click(f, "CancelButton")));
+			Assert.Equal(DialogResult.Cancel, result);
+			Assert.Contains("103B0012F3A1B2C3", fake.Requests);
 		}
 	}
 
