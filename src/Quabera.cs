@@ -513,9 +513,7 @@ namespace Quabera
 			if (_connection.IsOpen) {
 				_log.Write("Closing Port " + _connection.Target);
 				try {
-					if (_connection.PortClosingEventHandler != null) {
-						_connection.Close();
-					}
+					_connection.Close();
 				}
 				catch {
 				}
@@ -948,7 +946,7 @@ namespace Quabera
 		/// <param name="strategy">Initialization strategy, requires subsequent calls to Open</param>
 		/// <param name="init">Initialization with device required when true</param>
 		public Reader(SerialPort port, InitStrategy strategy = InitStrategy.FindFastest, bool init = true) {
-			Device = new Device();
+			Device = new Device() { Type = ConnectionType.Serial };
 			Device.Port = port.PortName;
 			CreateLogWriter(Device);
 			_log.WriteNewInstance(port.PortName);

@@ -58,7 +58,7 @@ namespace Quabera
         {
 	        get
 	        {
-                return BaseStationInfo().Name;
+                return BaseStationInfo()?.Name;
 	        }
         }
 

@@ -104,8 +104,9 @@ namespace Quabera
 		    while(!reader.EOF){
                 while (reader.NodeType != XmlNodeType.Element)
                 {
-                    if (reader.NodeType == XmlNodeType.EndElement && reader.Name == "Device")
+                    if (reader.NodeType == XmlNodeType.EndElement)
                     {
+                        reader.ReadEndElement();
                         return;
                     }
                     reader.Read();

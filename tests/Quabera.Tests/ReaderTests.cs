@@ -23,6 +23,8 @@ namespace Quabera.Tests
             Assert.Equal("1.05", reader.Version);
             Assert.True(reader.Supports.Function(0x1001));
             Assert.False(reader.Supports.Function(0xF002));
+            reader.Close();
+            Assert.False(reader.IsConnected);
         }
 
         [Fact]
@@ -38,6 +40,7 @@ namespace Quabera.Tests
             sc.FreezeCurrentSettings();
             sc.RecoverFactorySettings();
             sc.Reset(0);
+            reader.Open();
             NetworkInterfaceConfig net = sc.GetNetworkInterfaceConfiguration();
             Assert.True(net.IsDhcp);
             Assert.Equal("192.168.0.100/255.255.255.0/192.168.0.1", net.IpAddress + "/" + net.NetworkMask + "/" + net.DefaultGateway);
@@ -69,7 +72,7 @@ namespace Quabera.Tests
             Reader reader = Trace.Open("4F38M3000001" + epc + "\t4F380y11110y2222", "5F38M3000100ABCD" + epc + "\t5F380", "5F38M3000200ABCD" + epc + "\t5F38A",
                 "4F88M1000200" + epc + "\t4F880y3000", "5F88M1000200ABCD" + epc + "\t5F880", "4C240001N" + Uid + "\t4C240y112233440y55667788",
                 "5C240001" + Uid + "1122334455667788\t5C240", "4C16" + Uid + "\t4C160y0F" + Uid + "00011B0301",
-                "6A26" + Uid + "\t6A26", "4A1001\t4A100y1122334455667788");
+                "6A26" + Uid + "\t6A26", "6A26\t6A26", "4A1001\t4A100y1122334455667788");
             Gen2Tag gen2 = new Gen2Tag(new Uid(epc), reader);
             Assert.Equal(new ushort[] { 0x1111, 0x2222 }, gen2.ReadBlocks(Gen2Bank.User, 0, 2));
             Assert.Equal(ReturnStatus.OK, gen2.WriteBlock(Gen2Bank.User, 1, 0xABCD));
@@ -87,6 +90,7 @@ namespace Quabera.Tests
             Assert.Equal(28, info.AvailableBlocks);
             Assert.Equal(4, info.BytesPerBlock);
             Assert.Equal(new uint[] { 0x11223344, 0x55667788 }, reader.ICode.ReadBlocks(0, 2, new Uid(Uid)));
+            Assert.Equal(new uint[] { 0x11223344, 0x55667788 }, reader.ICode.ReadBlocks(0, 2));
         }
 
         [Fact]
@@ -180,6 +184,13 @@ namespace Quabera.Tests
             Assert.Equal("SBS1000", reader.Bluetooth.BaseStationName);
             Assert.Equal("22010007", reader.Bluetooth.BaseStationSerialNumber.ToString());
             Assert.True(reader.Bluetooth.IsConnected());
+        }
+
+        [Fact]
+        public void BaseStationNameWithoutBaseStationInfo()
+        {
+            Assert.Null(Trace.Open().Bluetooth.BaseStationName);
+            Assert.Null(Trace.Open("BBBB102D\t102D", "BBBB1019\t101922010007").Bluetooth.BaseStationName);
         }
 
         [Fact]

@@ -1,11 +1,13 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Xml.Serialization;
 using Xunit;
 
 namespace Quabera.Tests
 {
     /// <summary>
-    /// The rules the jobs rest on: inventory answers in each mode, device info forms, failing initialization.
+    /// The rules the jobs rest on: inventory answers in each mode, device info forms, device lists in XML, failing initialization.
     /// </summary>
     public class RuleTests
     {
@@ -47,6 +49,16 @@ namespace Quabera.Tests
             string unknown = Path.GetTempFileName();
             File.WriteAllText(unknown, "1019\t101922490042");
             Assert.Equal(StxEtxError.FunctionNotSupported, Assert.Throws<StxEtxException>(() => new Reader(unknown)).Code);
+        }
+
+        [Fact]
+        public void DeviceListReadsBackFromXml()
+        {
+            XmlSerializer xml = new XmlSerializer(typeof(List<Device>));
+            StringWriter text = new StringWriter();
+            xml.Serialize(text, new List<Device> { new Device { Port = "COM1" }, new Device { Port = "COM2" } });
+            List<Device> devices = (List<Device>)xml.Deserialize(new StringReader(text.ToString()));
+            Assert.Equal(new[] { "COM1", "COM2" }, devices.Select(d => d.Port));
         }
 
         [Fact]

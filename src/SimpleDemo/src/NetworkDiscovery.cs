@@ -134,6 +134,7 @@ namespace Quabera
                 try {
                     _socket.ReceiveFrom(receiveBuffer, len, SocketFlags.None, ref e);
                 }
+                catch (SocketException ex) when (ex.SocketErrorCode == SocketError.MessageSize) { }
                 catch
                 {
                     //Exit gracefully when Socket is closed from outside, e.g. FinishSearch

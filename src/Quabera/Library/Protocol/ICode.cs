@@ -19,7 +19,7 @@ namespace Quabera {
         }
 
         public UInt32[] ReadBlocks(int first, int length, Uid uid = null) {
-            string cmd = "6A26" + uid.ToString();
+            string cmd = "6A26" + Util.GetTagAdressParam(uid);
             StxEtxResult rslt = _reader.StxEtxRequest(cmd);
             cmd = "4A10" + first.ToString("X1") + (length-1).ToString("X1");
             StxEtxDataResponse resp = ((StxEtxDataResponse)_reader.StxEtxRequest(cmd));
