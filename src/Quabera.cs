@@ -729,6 +729,7 @@ namespace Quabera
 					catch (Exception ex) {
 						_log.Write("Initialization error:" + ex.ToString());
 						Close();
+						Open();
 						continue;
 					}
 					break;
@@ -1015,7 +1016,7 @@ namespace Quabera
 		}
 		public override void Open() {
 			char[] tab = new char[1] { (char)9 };
-			StreamReader sr = new StreamReader(_path);
+			using StreamReader sr = new StreamReader(_path);
 			_command.Clear();
 			while (sr.EndOfStream == false) {
 				string[] args = sr.ReadLine().Split(tab);
@@ -1195,6 +1196,7 @@ namespace Quabera
 		public bool SetConfiguration(List<string> src) {
 			bool success = false;
 			string filename = src.Find(item => item.Contains("S_NAME"));
+			if (filename == null) return success;
 			filename = filename.Substring(filename.IndexOf("=") + 2);
 			filename = filename.Remove(filename.IndexOf("\""));
 			string resp = _reader.StxEtxRequest("1094SMART/" + filename + ".ini");
@@ -1416,7 +1418,7 @@ namespace Quabera
 		{
 			_resp = resp;
 			_received = (byte)resp.ToCharArray()[resp.Length - 1];
-			_expected = (byte)Reader.Checksum(resp);
+			_expected = (byte)Reader.Checksum(resp.Remove(resp.Length - 1));
 		}
 
 		/// <summary>

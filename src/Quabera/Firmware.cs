@@ -41,7 +41,6 @@ namespace Quabera
         private void init()
         {
             if (isInit) return;
-            isInit = true;
 
             String result;
             Boolean errorDetected = false;
@@ -104,6 +103,7 @@ namespace Quabera
                     _RunningMainBuildNo = Convert.ToInt32(result.Substring(32, 4), 16).ToString();
                 }
             }
+            isInit = true;
         }
 
 

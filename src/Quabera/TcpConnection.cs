@@ -50,7 +50,7 @@ namespace Quabera
         public override EventHandler PortClosingEventHandler
         {
             get { return TcpPortClosingEventHandler; }
-            set { TcpPortClosingEventHandler += value; }
+            set { TcpPortClosingEventHandler = value; }
         }
 
         public override bool IsOpen

@@ -88,12 +88,18 @@ namespace Quabera
             _socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, System.Net.Sockets.ProtocolType.Udp);
 			IPEndPoint localIPEndPoint = new IPEndPoint(local, MULTICAST_PORT);
 			_socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, 1);
-			_socket.Bind(localIPEndPoint);
-			_timeout = timeout;
-			_socket.ReceiveTimeout = _timeout;
-			_local = local;
-			_results = new List<Device>();
-			StartSearch();
+			try {
+				_socket.Bind(localIPEndPoint);
+				_timeout = timeout;
+				_socket.ReceiveTimeout = _timeout;
+				_local = local;
+				_results = new List<Device>();
+				StartSearch();
+			}
+			catch {
+				_socket.Close();
+				throw;
+			}
 		}
 
 		/// <summary>

@@ -38,7 +38,7 @@ namespace Quabera
             get { return SerialPortClosingEventHandler; }
             set
             {
-                SerialPortClosingEventHandler += new EventHandler(value);
+                SerialPortClosingEventHandler = value;
             }
         }
 

@@ -26,7 +26,7 @@ namespace Quabera
 
         private string GetSerialComDeviceName(string portname)
         {
-            var key = Registry.LocalMachine.OpenSubKey(@"HARDWARE\DEVICEMAP\SERIALCOMM");
+            using var key = Registry.LocalMachine.OpenSubKey(@"HARDWARE\DEVICEMAP\SERIALCOMM");
             string name = "";
             try
             {
@@ -49,20 +49,24 @@ namespace Quabera
             List<Device> serials = new List<Device>();
             try
             {
-                var key = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Services\usbser\Enum");
+                using var key = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Services\usbser\Enum");
                 if (key == null)
                     return serials;
 
                 ushort count = ushort.Parse(key.GetValue("Count").ToString());
                 for (uint i = 0; i < count; i++)
                 {
-                    string usbSerial = (string)key.GetValue(i.ToString());
-                    if (usbSerial.StartsWith("USB\\Vid_197e&", StringComparison.OrdinalIgnoreCase))
+                    try
                     {
-                        Device dev = GetUSBDeviceProperties(usbSerial);
-                        if (dev != null)
-                            serials.Add(dev);    
+                        string usbSerial = (string)key.GetValue(i.ToString());
+                        if (usbSerial.StartsWith("USB\\Vid_197e&", StringComparison.OrdinalIgnoreCase))
+                        {
+                            Device dev = GetUSBDeviceProperties(usbSerial);
+                            if (dev != null)
+                                serials.Add(dev);    
+                        }
                     }
+                    catch { }
                 }
 
             }
@@ -96,11 +100,11 @@ namespace Quabera
 
             if (key.StartsWith(@"USB\Vid_197e&PID_0002&MI_00", StringComparison.OrdinalIgnoreCase))
             {
-                var PIDkey = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Enum\USB\Vid_197e&Pid_0002");
+                using var PIDkey = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Enum\USB\Vid_197e&Pid_0002");
                 string[] subkeynames = PIDkey.GetSubKeyNames();
                 for (int i = 0; i < PIDkey.SubKeyCount; i++)
                 {
-                    var subkey = PIDkey.OpenSubKey(subkeynames[i]);
+                    using var subkey = PIDkey.OpenSubKey(subkeynames[i]);
                     string parentIdPrefix = (string)subkey.GetValue("ParentIdPrefix");
                     if (keysplit[2].StartsWith(parentIdPrefix, StringComparison.OrdinalIgnoreCase))
                     {
@@ -123,7 +127,7 @@ namespace Quabera
             string name = "";
             try
             {
-                var key = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Enum\" + usb + @"\Device Parameters");
+                using var key = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Enum\" + usb + @"\Device Parameters");
                 if (key != null)
                 {
                     name = key.GetValue("PortName").ToString();
@@ -144,44 +148,48 @@ namespace Quabera
                 Device dev;
 
                 // Key to determine PnPInstanceID of BT Serial COM Ports
-                var framport = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\services\BTHMODEM\Enum");
+                using var framport = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\services\BTHMODEM\Enum");
 
                 if (framport != null)
                     count = (int)framport.GetValue("Count");
 
                 for (int i = 0; i < count; i++)
                 {
-                    string key = (string)framport.GetValue(i.ToString());
-                    byte[] mac = GetMac(key);
-
-                    dev = new Device();
-                    dev.Port = GetPortName(key);
-
-                    // outgoing BT connection detected
-                    if (IsOutgoing(key))
+                    try
                     {
-                        dev.Mac = new PhysicalAddress(mac);
-                        dev.Type = ConnectionType.Bluetooth;
-                        dev.Name = GetDeviceName(mac);
-                    }
-                    // incoming BT connection detected
-                    else
-                    {
-                        mac = GetAssocMac(key);
-                        if (mac.SequenceEqual(new byte[6]))
-                        {
-                            dev.Type = ConnectionType.BluetoothDefaultIn;
-                            dev.Name = "Default In";
-                        }
-                        else
+                        string key = (string)framport.GetValue(i.ToString());
+                        byte[] mac = GetMac(key);
+
+                        dev = new Device();
+                        dev.Port = GetPortName(key);
+
+                        // outgoing BT connection detected
+                        if (IsOutgoing(key))
                         {
                             dev.Mac = new PhysicalAddress(mac);
-                            dev.Type = ConnectionType.BluetoothIn;
+                            dev.Type = ConnectionType.Bluetooth;
                             dev.Name = GetDeviceName(mac);
                         }
+                        // incoming BT connection detected
+                        else
+                        {
+                            mac = GetAssocMac(key);
+                            if (mac.SequenceEqual(new byte[6]))
+                            {
+                                dev.Type = ConnectionType.BluetoothDefaultIn;
+                                dev.Name = "Default In";
+                            }
+                            else
+                            {
+                                dev.Mac = new PhysicalAddress(mac);
+                                dev.Type = ConnectionType.BluetoothIn;
+                                dev.Name = GetDeviceName(mac);
+                            }
+                        }
+                        if (type.HasFlag(dev.Type))
+                            serials.Add(dev);
                     }
-                    if (type.HasFlag(dev.Type))
-                        serials.Add(dev);
+                    catch { }
                 }
 
             }
@@ -199,8 +207,8 @@ namespace Quabera
 
         private byte[] GetMac(string pnpid)
         {
-            var comport = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Enum\" + pnpid);
-            var serial = comport.OpenSubKey("Device Parameters");
+            using var comport = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Enum\" + pnpid);
+            using var serial = comport.OpenSubKey("Device Parameters");
             byte[] mac = new byte[6];
             string key = serial.GetValue("Bluetooth_UniqueID").ToString();
             string str = key.Substring(key.IndexOf('#') + 1, 12);
@@ -214,10 +222,10 @@ namespace Quabera
         private byte[] GetAssocMac(string pnpid)
         {
             byte[] mac = new byte[6];
-            var bthport = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Services\BTHPORT\Parameters\LocalServices\{00001101-0000-1000-8000-00805f9b34fb}");
+            using var bthport = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Services\BTHPORT\Parameters\LocalServices\{00001101-0000-1000-8000-00805f9b34fb}");
             for (int j = 0; j < bthport.SubKeyCount; j++)
             {
-                var bthport2 = bthport.OpenSubKey(j.ToString());
+                using var bthport2 = bthport.OpenSubKey(j.ToString());
                 if (((int)bthport2.GetValue("PnpInstance")).ToString("X8").Equals(pnpid.Substring(pnpid.Length - 8), StringComparison.OrdinalIgnoreCase))
                 {
                     byte[] temp = (byte[])bthport2.GetValue("AssocBdAddr");
@@ -232,7 +240,7 @@ namespace Quabera
 
         private string GetDeviceName(byte[] mac)
         {
-            var bthdevices = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\services\BTHPORT\Parameters\Devices");
+            using var bthdevices = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\services\BTHPORT\Parameters\Devices");
             string str = "";
             for (int j = 0; j < 6; j++)
             {
