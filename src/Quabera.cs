@@ -1015,7 +1015,7 @@ namespace Quabera
 			}
 		}
 		public override void Open() {
-			char[] tab = new char[1] { (char)9 };
+			char[] tab = new char[] { '\t' };
 			using StreamReader sr = new StreamReader(_path);
 			_command.Clear();
 			while (sr.EndOfStream == false) {

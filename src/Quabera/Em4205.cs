@@ -13,7 +13,7 @@ namespace Quabera
 
 
         public UInt32[] Read(Byte start, Byte count = 1) {
-            UInt32[] result = new UInt32[(int)count];
+            UInt32[] result = new UInt32[count];
 
             string readResult = _reader.StxEtxRequest("4410s" + start.ToString("X2") + ((start+count) - 1).ToString("X2")).Substring(4);
             for (int m = 0; m < count; m++) {                
@@ -28,19 +28,19 @@ namespace Quabera
         }
 
         public void Write(Byte block, UInt32 data) {
-            string writeResult = _reader.StxEtxRequest("5410" + block.ToString("X2") + data.ToString("X8"));
+            _reader.StxEtxRequest("5410" + block.ToString("X2") + data.ToString("X8"));
         }
 
         public void Login(UInt32 password) {
-            string writeResult = _reader.StxEtxRequest("6412" + password.ToString("X8"));
+            _reader.StxEtxRequest("6412" + password.ToString("X8"));
         }
 
         public void Protect(Em4205Protection protection) {
-            string writeResult = _reader.StxEtxRequest("6413" + protection.ToString("X"));
+            _reader.StxEtxRequest("6413" + protection.ToString("X"));
         }
 
         public void ConfigureReader(Em4205Coding coding, Em4205DataRate datarate, Byte last = 0) {
-            string writeResult = _reader.StxEtxRequest("6416" + coding.ToString("X").Substring(1) + datarate.ToString("X") + last.ToString("X2"));
+            _reader.StxEtxRequest("6416" + coding.ToString("X").Substring(1) + datarate.ToString("X") + last.ToString("X2"));
         }
 
         public void ConfigureReader(Em4205Config config){
@@ -65,7 +65,7 @@ namespace Quabera
             tar += tag ? 2 : 0;
 
 
-            string writeResult = _reader.StxEtxRequest("6418" + tar.ToString("X1") + coding.ToString("X").Substring(1) + datarate.ToString("X") + last.ToString("X2"));
+            _reader.StxEtxRequest("6418" + tar.ToString("X1") + coding.ToString("X").Substring(1) + datarate.ToString("X") + last.ToString("X2"));
 
 
         }

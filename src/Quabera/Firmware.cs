@@ -61,7 +61,6 @@ namespace Quabera
                 _RunningInterfaceVersion = Convert.ToInt32(result.Substring(28, 2), 16) + "." + Convert.ToInt32(result.Substring(30, 2), 16);
                 _RunningInterfaceName = System.Text.ASCIIEncoding.ASCII.GetString(HexToBytes(result.Substring(60, 32))).Replace("\0", "");
                 _RunningInterfaceAuthor = System.Text.ASCIIEncoding.ASCII.GetString(HexToBytes(result.Substring(196, 16))).Replace("\0", "");
-                int flags = Convert.ToInt32(result.Substring(24, 2), 16);
                 if ((Convert.ToInt32(result.Substring(24, 2), 16) & 0x80) != 0)
                 {
                     _RunningInterfaceBuildNo = Convert.ToInt32(result.Substring(34, 2) + result.Substring(32, 2), 16).ToString();

@@ -218,8 +218,6 @@ namespace Quabera
 		public static List<NetworkDiscovery> SearchNetworkStart(int timeout = 1000)
 		{
 			List<NetworkDiscovery> discoveries = new List<NetworkDiscovery>();
-            var niclist = NetworkInterface.GetAllNetworkInterfaces();
-
             foreach (var nic in NetworkInterface.GetAllNetworkInterfaces())
 			{
 				if (nic.NetworkInterfaceType == NetworkInterfaceType.Ethernet ||

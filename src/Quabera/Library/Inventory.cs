@@ -45,13 +45,11 @@ namespace Quabera {
         }
 
         public string[] ToStringArray() {
-            string[] arr;
             List<string> list = new List<string>();
             foreach (Tag tag in _tags) {
                 list.Add(tag.Uid.ToString());
             }
-            arr = list.ToArray();
-            return arr;
+            return list.ToArray();
         }
 
         public static Inventory Parse(Reader reader, TagType type, String src, InventoryGetMode mode = InventoryGetMode.Uid) {

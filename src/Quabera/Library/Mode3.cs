@@ -67,7 +67,7 @@ namespace Quabera {
         }
 
         public ReturnStatus WriteBlock(Gen2Bank bank, ushort block, UInt16 data, Uid uid = null) {
-            return (ReturnStatus)(Byte)(Int32.Parse(_reader.StxEtxRequest("5F88m" + bank.ToString("X").Substring(1) + block.ToString("X4") + "00" + data.ToString("X4") + Util.GetTagAdressParam(uid)).Substring(4, 1), System.Globalization.NumberStyles.HexNumber));
+            return (ReturnStatus)Int32.Parse(_reader.StxEtxRequest("5F88m" + bank.ToString("X").Substring(1) + block.ToString("X4") + "00" + data.ToString("X4") + Util.GetTagAdressParam(uid)).Substring(4, 1), System.Globalization.NumberStyles.HexNumber);
         }
 
         public ReturnStatus WriteBlocks(Gen2Bank bank, ushort first, UInt16[] data, Uid uid = null) {
@@ -77,7 +77,7 @@ namespace Quabera {
                 cmd.Append(item.ToString("X4"));
             }
             cmd.Append(Util.GetTagAdressParam(uid));
-            return (ReturnStatus)(Byte)(Int32.Parse(_reader.StxEtxRequest(cmd.ToString()).Substring(4, 1), System.Globalization.NumberStyles.HexNumber));
+            return (ReturnStatus)Int32.Parse(_reader.StxEtxRequest(cmd.ToString()).Substring(4, 1), System.Globalization.NumberStyles.HexNumber);
         }
 
         private int GetEpcLength(String src) {

@@ -20,10 +20,9 @@ namespace Quabera {
 
         public UInt32[] ReadBlocks(int first, int length, Uid uid = null) {
             string cmd = "6A26" + Util.GetTagAdressParam(uid);
-            StxEtxResult rslt = _reader.StxEtxRequest(cmd);
+            _reader.StxEtxRequest(cmd);
             cmd = "4A10" + first.ToString("X1") + (length-1).ToString("X1");
-            StxEtxDataResponse resp = ((StxEtxDataResponse)_reader.StxEtxRequest(cmd));
-            String str = (String)resp;
+            String str = _reader.StxEtxRequest(cmd);
             int stpos = str.IndexOf("0y");
             str = str.Substring(stpos + 2, length * 8);
             UInt32[] tags = new UInt32[length];

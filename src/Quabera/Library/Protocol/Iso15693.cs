@@ -82,7 +82,7 @@ namespace Quabera
         /// The data of the tag as retrieved by the reader.
         /// </returns>
         public IList<byte[]> ReadBlocks(int first, int length, int blockSize, Uid uid = null) {
-            StxEtxResult result = _reader.StxEtxRequest(
+            string result = _reader.StxEtxRequest(
                 "4C24" + first.ToString("X2") + (length - 1).ToString("X2") + "n" +
                 Util.GetTagAdressParam(uid));
             StxEtxDataResponse dataResponse = (StxEtxDataResponse)result.Substring(4);
@@ -90,7 +90,7 @@ namespace Quabera
         }
 
         public ReturnStatus WriteBlock(int block, uint data, Uid uid = null) {
-            return (ReturnStatus)(Byte)(Int32.Parse(_reader.StxEtxRequest("5C20" + block.ToString("X2") + Util.GetTagAdressParam(uid) + data.ToString("X8")).Substring(4, 1), System.Globalization.NumberStyles.HexNumber));
+            return (ReturnStatus)Int32.Parse(_reader.StxEtxRequest("5C20" + block.ToString("X2") + Util.GetTagAdressParam(uid) + data.ToString("X8")).Substring(4, 1), System.Globalization.NumberStyles.HexNumber);
         }
 
         public ReturnStatus WriteBlocks(int first, uint[] data, Uid uid = null) {
@@ -100,7 +100,7 @@ namespace Quabera
             foreach (UInt32 item in data) {
                 cmd.Append(item.ToString("X8"));
             }
-            return (ReturnStatus)(Byte)(Int32.Parse(_reader.StxEtxRequest(cmd.ToString()).Substring(4, 1), System.Globalization.NumberStyles.HexNumber));
+            return (ReturnStatus)Int32.Parse(_reader.StxEtxRequest(cmd.ToString()).Substring(4, 1), System.Globalization.NumberStyles.HexNumber);
         }
 
         /// <summary>
@@ -120,8 +120,8 @@ namespace Quabera
                 StringUtil.AppendByteArrayAsHexString(resultHex, block);
             }
 
-            return (ReturnStatus)(Byte)(Int32.Parse(
-                _reader.StxEtxRequest(resultHex.ToString()).Substring(4, 1), System.Globalization.NumberStyles.HexNumber));
+            return (ReturnStatus)Int32.Parse(
+                _reader.StxEtxRequest(resultHex.ToString()).Substring(4, 1), System.Globalization.NumberStyles.HexNumber);
         }
 
 
