@@ -54,7 +54,7 @@ namespace Quabera
 		private const char SYN = '\u0016';
 		private const char ESC = '\u001B';
 
-        private static DeviceDiscovery _operatingsystem = DeviceDiscovery.Get();		// object for windows specific procedures
+        private static DeviceDiscovery _deviceDiscovery = DeviceDiscovery.Get();		// device search of the running operating system (Windows or Linux)
 
         /// <summary>
         /// Property to access current connected device
@@ -125,7 +125,7 @@ namespace Quabera
 
 		public static Device[] GetTcpIpPorts(int timeout = 1000)
         {
-            return _operatingsystem.Search(ConnectionType.TcpIp, timeout);
+            return _deviceDiscovery.Search(ConnectionType.TcpIp, timeout);
         }
 
         public static Device[] GetBluetoothPorts(bool outgoing = true, bool ingoing = false, bool ingoingdefault = false)
@@ -134,12 +134,12 @@ namespace Quabera
             if (outgoing) type |= ConnectionType.Bluetooth;
             if (ingoing) type |= ConnectionType.BluetoothIn;
             if (ingoingdefault) type |= ConnectionType.BluetoothDefaultIn;
-            return _operatingsystem.Search(type);
+            return _deviceDiscovery.Search(type);
         }
 
         public static Device[] GetPorts(ConnectionType type = ConnectionType.All, int timeout = 1000)
         {
-            return _operatingsystem.Search(type, timeout);
+            return _deviceDiscovery.Search(type, timeout);
         }
 
 		#region log stuff
@@ -961,7 +961,7 @@ namespace Quabera
 		/// <returns></returns>
 		public static Device[] GetSerialPorts()
 		{
-			return _operatingsystem.Search(ConnectionType.Serial);
+			return _deviceDiscovery.Search(ConnectionType.Serial);
 		}
 		/// <summary>
 		/// Enumerate all connected USB devices. uses USB Descriptors
@@ -969,7 +969,7 @@ namespace Quabera
 		/// <returns></returns>
 		public static Device[] GetUsbPorts()
 		{
-			return _operatingsystem.Search(ConnectionType.Usb);
+			return _deviceDiscovery.Search(ConnectionType.Usb);
 		}
 
 		#endregion

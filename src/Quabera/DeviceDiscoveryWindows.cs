@@ -148,16 +148,16 @@ namespace Quabera
                 Device dev;
 
                 // Key to determine PnPInstanceID of BT Serial COM Ports
-                using var framport = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\services\BTHMODEM\Enum");
+                using var bthModemEnum = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\services\BTHMODEM\Enum");
 
-                if (framport != null)
-                    count = (int)framport.GetValue("Count");
+                if (bthModemEnum != null)
+                    count = (int)bthModemEnum.GetValue("Count");
 
                 for (int i = 0; i < count; i++)
                 {
                     try
                     {
-                        string key = (string)framport.GetValue(i.ToString());
+                        string key = (string)bthModemEnum.GetValue(i.ToString());
                         byte[] mac = GetMac(key);
 
                         dev = new Device();

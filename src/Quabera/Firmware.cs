@@ -109,9 +109,9 @@ namespace Quabera
         private static byte[] HexToBytes(string input)
         {
             byte[] result = new byte[input.Length / 2];
-            for (int ll = 0; ll < result.Length; ll++)
+            for (int i = 0; i < result.Length; i++)
             {
-                result[ll] = Convert.ToByte(input.Substring(2 * ll, 2), 16);
+                result[i] = Convert.ToByte(input.Substring(2 * i, 2), 16);
             }
             return result;
         }

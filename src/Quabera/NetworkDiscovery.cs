@@ -199,9 +199,9 @@ namespace Quabera
 		private void discovery_DeviceFound(Device result)
 		{
 			bool isnew = true;
-			foreach (var resultsEn in _results)
+			foreach (var known in _results)
 			{
-				if (resultsEn.Address.Equals(result.Address))
+				if (known.Address.Equals(result.Address))
 				{
 					isnew = false;
 				}

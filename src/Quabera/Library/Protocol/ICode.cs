@@ -25,11 +25,11 @@ namespace Quabera {
             String str = _reader.StxEtxRequest(cmd);
             int stpos = str.IndexOf("0y");
             str = str.Substring(stpos + 2, length * 8);
-            UInt32[] tags = new UInt32[length];
+            UInt32[] blocks = new UInt32[length];
             for (Int32 i = 0; i < length; i++) {
-                tags[i] = UInt32.Parse(str.Substring(i * 8, 8), System.Globalization.NumberStyles.HexNumber);
+                blocks[i] = UInt32.Parse(str.Substring(i * 8, 8), System.Globalization.NumberStyles.HexNumber);
             }
-            return tags;
+            return blocks;
         }
 
 
