@@ -90,17 +90,6 @@ namespace FenveLix
 
     }
 
-    public class Discover
-    {
-
-        public bool Usb = true;
-        public bool Serial = false;
-        public bool BluetoothOut = true;
-        public bool BluetoothIn = false;
-        public bool BluetoothDefaultIn = false;
-        public bool Network = true;
-    }
-
     public class DeviceUtil
     {
         Reader _reader;

@@ -98,7 +98,7 @@ namespace STool_WPF
             reader?.Close(); // frees the port for the dialog
             reader = null;
 
-            var discover = new FenveLix.Discover { BluetoothOut = User.Default.DiscoverBluetooth, BluetoothIn = User.Default.DiscoverBluetoothIn };
+            var discover = new Discover { BluetoothOut = User.Default.DiscoverBluetooth, BluetoothIn = User.Default.DiscoverBluetoothIn };
             var connectionType = ConnectionType.Unknown;
             Reader newReader = FenveLix.DeviceUtil.DisplayConnector(ref discover, ref connectionType);
             User.Default.DiscoverBluetooth = discover.BluetoothOut;

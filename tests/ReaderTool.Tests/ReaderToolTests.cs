@@ -331,7 +331,7 @@ public class ReaderToolTests
 	{
 		using (FakeReader fake = new FakeReader(Init, "10031001\t100300"))
 		{
-			FenveLix.Discover discover = new FenveLix.Discover() { Usb = false, BluetoothOut = false, Network = false };
+			Quabera.Discover discover = new Quabera.Discover() { Usb = false, BluetoothOut = false, Network = false };
 			ConnectionType type = ConnectionType.TcpIp;
 			Reader reader = null;
 			Ui(() => reader = DeviceUtil.DisplayConnector(ref discover, ref type), Connect(fake, "OK"), Box("Cancel"));
