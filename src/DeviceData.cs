@@ -236,26 +236,26 @@ namespace FenveLix
             return Name(_reader);
         }
 
-        public static string Name(Reader __reader)
+        public static string Name(Reader reader)
         {
             string r = "";
 
-            if (DeviceConnect(__reader))
+            if (DeviceConnect(reader))
             {
-                DeviceInfo devinfo = __reader.SystemControl.ReadDeviceInfo();
+                DeviceInfo devinfo = reader.SystemControl.ReadDeviceInfo();
                 r = devinfo.Name;
             }
             return r;
         }
 
-        public static string Version(Reader __reader)
+        public static string Version(Reader reader)
         {
             string r = "";
 
-            if (DeviceConnect(__reader))
+            if (DeviceConnect(reader))
 
             {
-                DeviceInfo devinfo = __reader.SystemControl.ReadDeviceInfo();
+                DeviceInfo devinfo = reader.SystemControl.ReadDeviceInfo();
                 r = devinfo.Version;
             }
             return r;
@@ -318,26 +318,26 @@ namespace FenveLix
 
                     var count = _reader.Tagbuffer.GetItemCount();
                     _ProgressBar1.Maximum = count;
-                    DialogResult dialogReault = DialogResult.Yes;
+                    DialogResult dialogResult = DialogResult.Yes;
                     if (count > 0)
                     {
-                        dialogReault = MessageBox.Show("The reader has stored " + count + " items.\r\nDo you want to override ?\r\nAll exisisting items in the reader will be cleared!", "Warning", MessageBoxButtons.YesNo, MessageBoxIcon.Warning);
+                        dialogResult = MessageBox.Show("The reader has stored " + count + " items.\r\nDo you want to override ?\r\nAll exisisting items in the reader will be cleared!", "Warning", MessageBoxButtons.YesNo, MessageBoxIcon.Warning);
                     }
 
-                    if (dialogReault == System.Windows.Forms.DialogResult.Yes)
+                    if (dialogResult == System.Windows.Forms.DialogResult.Yes)
                     {
                         _reader.Tagbuffer.Clear();
                         foreach (DataGridViewRow row in _dataGridView1.Rows)
                         {
                             if (row.Cells[1].Value != null)
                             {
-                                String tagval = (String)row.Cells[1].Value.ToString();
+                                String tagval = row.Cells[1].Value.ToString();
                                 if ((tagval.Length % 2) == 1)
                                 {
                                     tagval = "0" + tagval;
                                 }
 
-                                _reader.Tagbuffer.AddItem((byte)tagtype, tagval);
+                                _reader.Tagbuffer.AddItem(tagtype, tagval);
                             }
                             _ProgressBar1.Increment(1);
                             Application.DoEvents();
@@ -475,26 +475,26 @@ namespace FenveLix
             return _reader.IsConnected;
         }
 
-        public static bool DeviceConnect(Reader __reader)
+        public static bool DeviceConnect(Reader reader)
         {
-            if (!__reader.IsConnected)
+            if (!reader.IsConnected)
             {
-                __reader.Open(InitStrategy.Default, 9600);
-                __reader.SmartRead.Suspend();
+                reader.Open(InitStrategy.Default, 9600);
+                reader.SmartRead.Suspend();
             }
-            return __reader.IsConnected;
+            return reader.IsConnected;
         }
         public void clearTagbuffer()
         {
             if (DeviceConnect())
             {
                 var count = _reader.Tagbuffer.GetItemCount();
-                DialogResult dialogReault = DialogResult.Yes;
+                DialogResult dialogResult = DialogResult.Yes;
                 if (count > 0)
                 {
-                    dialogReault = MessageBox.Show("The reader has stored " + count + " items.\r\nDo you want to delete them ?\r\nAll exisisting items in the reader will be cleared!", "Warning", MessageBoxButtons.YesNo, MessageBoxIcon.Warning);
+                    dialogResult = MessageBox.Show("The reader has stored " + count + " items.\r\nDo you want to delete them ?\r\nAll exisisting items in the reader will be cleared!", "Warning", MessageBoxButtons.YesNo, MessageBoxIcon.Warning);
                 }
-                if (dialogReault == System.Windows.Forms.DialogResult.Yes)
+                if (dialogResult == System.Windows.Forms.DialogResult.Yes)
                 {
                     _reader.Tagbuffer.Clear();
                 }
@@ -581,9 +581,9 @@ namespace FenveLix
             dlg.Controls.Add(pan);
             dlg.Controls.Add(listBox1);
             dlg.Controls.Add(lbl);
-            int heigth;
-            btn1.Width = heigth = pan.Width / 2;
-            btn2.Width = heigth;
+            int width;
+            btn1.Width = width = pan.Width / 2;
+            btn2.Width = width;
 
             if (dlg.ShowDialog() == DialogResult.OK)
             {

@@ -214,8 +214,8 @@ namespace FenveLix
                     }
                     else
                     {
-                        string strx = importText.Find(item => item.Contains("S_DEV_NAME"));
-                        strx = strx.Substring(strx.IndexOf("=") + 1);
+                        string deviceName = importText.Find(item => item.Contains("S_DEV_NAME"));
+                        deviceName = deviceName.Substring(deviceName.IndexOf("=") + 1);
                         string cfgname = importText.Find(item => item.Contains("S_NAME"));
                         if (cfgname == null)
                         {
@@ -225,7 +225,7 @@ namespace FenveLix
                         }
                         cfgname = cfgname.Substring(cfgname.IndexOf("=") + 1);
 
-                        if (MessageBox.Show("Configuration name: " + cfgname + "\r\nDevice: " + strx + "\r\n\r\nwill be imported to Reader\r\nDo you want to continue ?", "Import SmardRead configuration", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
+                        if (MessageBox.Show("Configuration name: " + cfgname + "\r\nDevice: " + deviceName + "\r\n\r\nwill be imported to Reader\r\nDo you want to continue ?", "Import SmardRead configuration", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
                         {
                             if (_device.setSmartReadConfig(importText))
                             {

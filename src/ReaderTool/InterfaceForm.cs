@@ -315,7 +315,7 @@ namespace Quabera
         private bool _wantDeviceRediscovery;
         private bool _wantReconnect;
 
-        bool AreSupportedInfacesKnown { get { return _unknownInterfaceSupport == 0; } }
+        bool AreSupportedInterfacesKnown { get { return _unknownInterfaceSupport == 0; } }
         bool IsRndisSupported { get { return (_supportedHwUsbModes & HW_USB_MODE_TCPIP) == HW_USB_MODE_TCPIP || (_supportedHwUsbModes & HW_USB_MODE_TCPIP_HID) == HW_USB_MODE_TCPIP_HID || (_supportedHwUsbModes & HW_USB_MODE_TCPIP_MSD) == HW_USB_MODE_TCPIP_MSD; } }
         bool HaveRndisNetAddrRetrieved { get { return _settings.rndisNetAddrSection3 >= 0 && _settings.rndisNetAddrSection3 < 256; } }
 
@@ -397,7 +397,7 @@ namespace Quabera
             try
             {
                 _supportedHwUsbModes = ReadHardwareFeature(HW_USBMODES);
-                if (!AreSupportedInfacesKnown)
+                if (!AreSupportedInterfacesKnown)
                 {
                     AssumeInterfaceSupport(ConnectionType.Usb);
                 }
@@ -538,7 +538,7 @@ namespace Quabera
             var usbModeNumValue = ReadSetting(GLS_USB_MODE);
             _settings.usbMode = UsbMode.FromInterfaceSettingsValue(usbModeNumValue);
 
-            if (_settings.usbMode != null && !AreSupportedInfacesKnown)
+            if (_settings.usbMode != null && !AreSupportedInterfacesKnown)
             {
                 AssumeInterfaceSupport(ConnectionType.Usb);
             }
@@ -554,7 +554,7 @@ namespace Quabera
             if (_settings.ipaddress != null && !_settings.ipaddress.ToString().Equals("0.0.0.0"))
             {
                 _settings.haveStaticIpAddress = true;
-                if (!AreSupportedInfacesKnown)
+                if (!AreSupportedInterfacesKnown)
                 {
                     AssumeInterfaceSupport(ConnectionType.TcpIp);
                 }
@@ -589,7 +589,7 @@ namespace Quabera
 
         private void HideSettingsForInterfacesNotSupported()
         {
-            if (!AreSupportedInfacesKnown)
+            if (!AreSupportedInterfacesKnown)
             {
                 RndisGroupBox.Visible = IsRndisSupported;
                 AdjustNetworkGroupBoxHeight();
@@ -631,7 +631,7 @@ namespace Quabera
                 RndisGroupBox.Enabled = false;
                 errorProvider.SetError(RndisNetAddrPanel, "A firmware update is required in order to retrieve RNDIS network address.");
             }
-            if (AreSupportedInfacesKnown)
+            if (AreSupportedInterfacesKnown)
             {
                 return;
             }

@@ -42,42 +42,40 @@ namespace Quabera
             StxEtxError _lasterrorcode = StxEtxError.None;
             DialogResult res = DialogResult.None;
 
-            Reader r = DisplayConnector(ref _connectiontype, ref _gs, ref _selectedDevice, ref _lasterrorcode, ref res, wantSplash); ;
-
-            return r;
+            return DisplayConnector(ref _connectiontype, ref _gs, ref _selectedDevice, ref _lasterrorcode, ref res, wantSplash);
         }
 
 		// function with more detailed return info
 		public static Reader DisplayConnector(ref ConnectionType _connectiontype, ref GlobalSettings _gs, ref Device _selectedDevice, ref StxEtxError _lasterrorcode, ref DialogResult res, bool wantSplash = true, bool wantinit = true, bool ButtonTerminalVisible = false, bool ButtonAbortVisible = false, InitStrategy[] DisplayedInitStrategys = null)
 		{
-			DiscoveryForm toip;
+			DiscoveryForm discoveryForm;
 			Reader comm = null;
 			Boolean newdialog = true;
 
 			while (true)
 			{
-				toip = new DiscoveryForm();
-				toip.ButtonOptions.Visible = true;
-                toip.ButtonTerminal.Visible = ButtonTerminalVisible;
-                toip.ButtonAbort.Visible = ButtonAbortVisible;
-				toip.DiscoverNetwork = _gs.discover.Network;
-				toip.DiscoverBluetoothIn = _gs.discover.BluetoothIn;
-				toip.DiscoverBluetooth = _gs.discover.BluetoothOut;
-				toip.DiscoverUsb = _gs.discover.Usb;				
-				toip.DiscoverSerial = _gs.discover.Serial;
+				discoveryForm = new DiscoveryForm();
+				discoveryForm.ButtonOptions.Visible = true;
+                discoveryForm.ButtonTerminal.Visible = ButtonTerminalVisible;
+                discoveryForm.ButtonAbort.Visible = ButtonAbortVisible;
+				discoveryForm.DiscoverNetwork = _gs.discover.Network;
+				discoveryForm.DiscoverBluetoothIn = _gs.discover.BluetoothIn;
+				discoveryForm.DiscoverBluetooth = _gs.discover.BluetoothOut;
+				discoveryForm.DiscoverUsb = _gs.discover.Usb;				
+				discoveryForm.DiscoverSerial = _gs.discover.Serial;
 
-				toip.initstrategy = _gs.initStrategy;                
+				discoveryForm.initstrategy = _gs.initStrategy;                
 
-                toip.ComboBoxBaudrate.SelectedItem = _gs.Baudrate.ToString();
-                if (wantSplash & newdialog) toip.Splash = true;
+                discoveryForm.ComboBoxBaudrate.SelectedItem = _gs.Baudrate.ToString();
+                if (wantSplash & newdialog) discoveryForm.Splash = true;
 
 				if (DisplayedInitStrategys != null)
 				{
-					toip.checkedListBoxInitStrategy.Items.Clear();
-					foreach (InitStrategy X in DisplayedInitStrategys)
+					discoveryForm.checkedListBoxInitStrategy.Items.Clear();
+					foreach (InitStrategy strategy in DisplayedInitStrategys)
 					{
 						string s = "";
-						switch (X)
+						switch (strategy)
 						{
 							case InitStrategy.AssumeSelected:
 								s = "Assume Selected";
@@ -92,11 +90,11 @@ namespace Quabera
 								s = "Find Fastest";
 								break;
 						}
-						toip.checkedListBoxInitStrategy.Items.Add(s);
+						discoveryForm.checkedListBoxInitStrategy.Items.Add(s);
 					}                        
 				}
 
-				res = toip.ShowDialog();
+				res = discoveryForm.ShowDialog();
 
                 if (res == DialogResult.Yes)    // terminal mode                
                     wantinit = false;
@@ -109,15 +107,15 @@ namespace Quabera
 
 				try
 				{
-					_gs.discover.Network = toip.DiscoverNetwork;
-					_gs.discover.BluetoothIn = toip.DiscoverBluetoothIn;
-					_gs.discover.BluetoothOut = toip.DiscoverBluetooth;
-					_gs.discover.Usb = toip.DiscoverUsb;
-					_gs.discover.Serial = toip.DiscoverSerial;
-                    _gs.initStrategy = toip.initstrategy;
-                    _gs.bluetoothport = toip.Device.Target;
-                    _gs.Baudrate = Convert.ToInt32(toip.ComboBoxBaudrate.Text);
-					_selectedDevice = toip.Device;
+					_gs.discover.Network = discoveryForm.DiscoverNetwork;
+					_gs.discover.BluetoothIn = discoveryForm.DiscoverBluetoothIn;
+					_gs.discover.BluetoothOut = discoveryForm.DiscoverBluetooth;
+					_gs.discover.Usb = discoveryForm.DiscoverUsb;
+					_gs.discover.Serial = discoveryForm.DiscoverSerial;
+                    _gs.initStrategy = discoveryForm.initstrategy;
+                    _gs.bluetoothport = discoveryForm.Device.Target;
+                    _gs.Baudrate = Convert.ToInt32(discoveryForm.ComboBoxBaudrate.Text);
+					_selectedDevice = discoveryForm.Device;
 
                     Application.DoEvents();
 
@@ -125,20 +123,20 @@ namespace Quabera
                     if (wantinit == true)
                     {                        
                         Boolean init = wantinit;
-						if (toip.Device.Type == ConnectionType.Serial && toip.initstrategy == InitStrategy.AssumeSelected) init = false;						
-						comm = new Reader(toip.Device, toip.initstrategy, init, _gs.Baudrate);
+						if (discoveryForm.Device.Type == ConnectionType.Serial && discoveryForm.initstrategy == InitStrategy.AssumeSelected) init = false;						
+						comm = new Reader(discoveryForm.Device, discoveryForm.initstrategy, init, _gs.Baudrate);
 						comm.ReadTimeout = comm.WriteTimeout = 10000;
 						if (init == true) 
                             comm.InitDeviceInfo();
                     }
                     else
                     {
-                        comm = new Reader(toip.Device, toip.initstrategy, false, _gs.Baudrate);
+                        comm = new Reader(discoveryForm.Device, discoveryForm.initstrategy, false, _gs.Baudrate);
                         comm.ReadTimeout = comm.WriteTimeout = 10000;
                         comm.NoInit = true;
                     }
 
-                    _connectiontype = toip.Device.Type;
+                    _connectiontype = discoveryForm.Device.Type;
                     m.Close();
                     break;
 				}
