@@ -109,11 +109,10 @@ namespace STool_WPF
         private string ASCIItoHEX(string ascii)
         {
             string hex = "";
-            string ch = ascii;
 
-            for (int i = 0; i < ch.Length; i++)
+            for (int i = 0; i < ascii.Length; i++)
             {
-                int chAscii = Convert.ToInt32(ch[i]);
+                int chAscii = Convert.ToInt32(ascii[i]);
                 hex += String.Format("{0:X2}", chAscii);
             }
             return hex.PadLeft(parent.BlockSizeInBytes * 2, '0');

@@ -298,10 +298,10 @@ namespace STool_WPF
         {
             var blocks = MemoryBankShownInDatagrid.Blocks;
             string Result = "";
-            string[] cw = headers.Split(new char[] { separator });
-            for (int i = 0; i < cw.Length; i++, Result += separator)
+            string[] columns = headers.Split(new char[] { separator });
+            for (int i = 0; i < columns.Length; i++, Result += separator)
             {
-                switch (cw[i])
+                switch (columns[i])
                 {
                     case "ID": Result += this.IdStr; break;
                     case "Count": Result += this.NoScans.ToString(); break;
@@ -316,7 +316,7 @@ namespace STool_WPF
                     case "A8": Result += (ScannedByAntHistory[7] ? "x" : ""); break;
                     case "RSSI": Result += this.Rssi.ToString(); break;
                     case "inRange": Result += (IsInRange ? "true" : "false"); break;
-                    default: if ((blocks != null) && (cw[i].StartsWith("block "))) { Result += HexValueOfBlock(blocks, cw[i]); }; break;
+                    default: if ((blocks != null) && (columns[i].StartsWith("block "))) { Result += HexValueOfBlock(blocks, columns[i]); }; break;
                 }
             }
             return Result;
@@ -365,8 +365,7 @@ namespace STool_WPF
 
         public MemoryBank getMemoryBank(Quabera.Gen2Bank type)
 		{
-            var nr = (int)type;
-			return memoryBanks[nr];
+			return memoryBanks[(int)type];
         }
 
         private void replaceBlocksInBank(Quabera.Gen2Bank bankType, ObservableCollection<BlockRecord> newBlocks)
